@@ -348,7 +348,7 @@ namespace Common
             // false.
             foreach (var t in Enum.GetValues(type))
             {
-                value &= (byte)~(byte)t;
+                value &= (byte)~(byte)Convert.ToInt64(t);
             }
             return (value == 0);
         }

@@ -126,9 +126,9 @@ namespace Common
             //ファイル名
             CurrentTimeString = CurrentTime.ToString(DatePattern);
 
-            if (!DirectoryName.EndsWith("\\"))
+            if (!DirectoryName.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                DirectoryName += "\\";
+                DirectoryName += Path.DirectorySeparatorChar;
             }
 
             // The file name is the rotation period's start formatted with DatePattern, e.g.
@@ -376,52 +376,39 @@ namespace Common
             //古いファイルを処理
             Thread t = new Thread(() =>
             {
-                // When no retention count is set, the old raw file is deleted outright and never
-                // zipped.
-                if (this.MaximumFiles == 0)
+                //まずzip化する
+                int cnt = 0;
+                string newFilename;
+                // The first free name is searched for, e.g. "2024-05-02.zip", then
+                // "2024-05-02_1.zip", "_2" and so on, so an existing archive of the same
+                // period is kept.
+                for (; ; )
                 {
-                    try
+                    newFilename = null;
+
+                    if (cnt == 0)
                     {
-                        File.Delete(oldFilename);
+                        newFilename = DirectoryName + oldTime + ".zip";
                     }
-                    catch { }
-                }
-                else
-                {
-                    //まずzip化する
-                    int cnt = 0;
-                    string newFilename;
-                    // The first free name is searched for, e.g. "2024-05-02.zip", then
-                    // "2024-05-02_1.zip", "_2" and so on, so an existing archive of the same
-                    // period is kept.
-                    for (; ; )
+                    else
                     {
-                        newFilename = null;
-
-                        if (cnt == 0)
-                        {
-                            newFilename = DirectoryName + oldTime + ".zip";
-                        }
-                        else
-                        {
-                            newFilename = DirectoryName + oldTime + string.Format("_{0:d}", cnt) + ".zip";
-                        }
-
-                        if (!File.Exists(newFilename))
-                        {
-                            //無かったら終了
-                            break;
-                        }
-
-                        cnt++;
+                        newFilename = DirectoryName + oldTime + string.Format("_{0:d}", cnt) + ".zip";
                     }
 
-                    //zip圧縮
-                    CompressFile(oldFilename, newFilename);
+                    if (!File.Exists(newFilename))
+                    {
+                        //無かったら終了
+                        break;
+                    }
 
-                    //古いファイルを処理する
-                    RemoveOldFiles();
+                    cnt++;
                 }
+
+                //zip圧縮
+                CompressFile(oldFilename, newFilename);
+
+                //古いファイルを処理する
+                RemoveOldFiles();
             }
             );
             t.Start();
