@@ -145,6 +145,27 @@ namespace SCAN.UITools {
 			return true;
 		}
 
+		/// <summary>
+		/// Copies Length bytes from buffer at offset into Value and advances offset. The caller
+		/// checks the bytes with VerifyValue first.
+		/// </summary>
+		public virtual void SetValue(byte[] buffer, ref int offset) {
+			byte[] v = new byte[Length];
+			Array.Copy(buffer, offset, v, 0, v.Length);
+			Value = v;
+			offset += v.Length;
+		}
+
+		/// <summary>
+		/// Advances offset by Length when that many bytes remain from offset. On false, offset
+		/// does not change.
+		/// </summary>
+		public virtual bool VerifyValue(byte[] buffer, ref int offset) {
+			if(buffer.Length - offset < Length) return false;
+			offset += Length;
+			return true;
+		}
+
 
 		/// <summary>
 		/// Lays out left to right, adding each visible control's left margin, width and right

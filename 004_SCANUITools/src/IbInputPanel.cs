@@ -466,7 +466,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyRxAntenna:
+                case IBCode.PhyTxPower:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.LabelVisible = false;
@@ -476,7 +476,7 @@ namespace SCAN.UITools
                     ctrl.Maximum = 7;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyTxAntenna:
+                case IBCode.PhyCcaThreshold:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.LabelVisible = false;
@@ -484,7 +484,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyTxDuty:
+                case IBCode.PhySniffThreshhold:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.LabelVisible = false;
@@ -492,13 +492,13 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyTxDcdEvent:
+                case IBCode.PhyAnntenaMode:
                     elc = new EnumListControl();
                     elc.Add(0, "Ant. 0");
                     elc.LabelVisible = false;
                     newCtrlList.Add(elc);
                     break;
-                case IBCode.PhySignalControl:
+                case IBCode.PhyPreambleConfig:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.Label = "Length";
@@ -512,7 +512,7 @@ namespace SCAN.UITools
                     ctrl.Unit = "bit";
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyAfcOffset:
+                case IBCode.MacPanId:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.Maximum = 0xffff;
@@ -521,7 +521,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyAfcCenter:
+                case IBCode.MacShortAddress:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.Maximum = 0xffff;
@@ -530,7 +530,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.NwkAddress:
+                case IBCode.MacIeeeAddress:
                     dc = new DataControl();
                     dc.Length = 8;
                     dc.LabelVisible = false;
@@ -539,7 +539,7 @@ namespace SCAN.UITools
                     dc.Text = "00:80:77:00:00:00:00:00";
                     newCtrlList.Add(dc);
                     break;
-                case IBCode.NwkAart:
+                case IBCode.MacAckTimeout:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.LabelVisible = false;
@@ -548,7 +548,7 @@ namespace SCAN.UITools
                     newCtrlList.Add(ctrl);
                     break;
                 /******** LLC *********/
-                case IBCode.LLCNodeType:
+                case IBCode.NwkNodeType:
                     elc = new EnumListControl();
                     elc.Add(0, "Gw");
                     elc.Add(1, "Bs");
@@ -557,7 +557,7 @@ namespace SCAN.UITools
                     elc.Adjust = false;
                     newCtrlList.Add(elc);
                     break;
-                case IBCode.LLCCoinTable:
+                case IBCode.NwkAddress:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.Maximum = 0xffff;
@@ -573,7 +573,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCEntrySetting:
+                case IBCode.NwkHelloConfig:
                     ict = new IntervalControl();
                     ict.Label = "Inteval";
                     ict.Unit = "[s]";
@@ -589,7 +589,7 @@ namespace SCAN.UITools
                     fc.Add(1, "Reactive");
                     newCtrlList.Add(fc);
                     break;
-                case IBCode.LLCRouting:
+                case IBCode.NwkRrecConfig:
                     this.adjust = false;
                     ict = new IntervalControl();
                     ict.Label = "Inteval";
@@ -613,8 +613,8 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCBackOffRetransLink:
-                case IBCode.LLCBackOffRetransNet:
+                case IBCode.NwkUpRetransmitConfig:
+                case IBCode.NwkDownRetransmitConfig:
                     elc = new EnumListControl();
                     elc.Add(0, "Off");
                     elc.Add(1, "On");
@@ -631,7 +631,7 @@ namespace SCAN.UITools
                     ctrl.Unit = "[ms]";
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCRoutingCost:
+                case IBCode.NwkLinkMetricConfig:
                     elc = new EnumListControl();
                     elc.Add(0, "Packet error rate");
                     elc.Add(1, "Rssi");
@@ -639,14 +639,14 @@ namespace SCAN.UITools
                     elc.LabelVisible = false;
                     newCtrlList.Add(elc);
                     break;
-                case IBCode.LLCRelayInterval:
+                case IBCode.NwkBroadCastJitter:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.LabelVisible = false;
                     ctrl.Unit = "[ms]";
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCTimeSyncInterval:
+                case IBCode.NwkSleepCycle:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 1;
                     ctrl.LabelVisible = false;
@@ -654,10 +654,10 @@ namespace SCAN.UITools
                     ctrl.Unit = "[ms]";
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCStatsCounter:
-                case IBCode.LLCStatsCounter2:
-                case IBCode.LLCStatsKindCounter:
-                case IBCode.LLCStatsKindCounter2:
+                case IBCode.NwkUpDataStat:
+                case IBCode.NwkDownDataStat:
+                case IBCode.NwkRrecStat:
+                case IBCode.NwkHelloStat:
                     ctrl = new MultiByteControl();
                     ctrl.Label = "送信・中継成功";
                     ctrl.UnitVisible = false;
@@ -691,7 +691,7 @@ namespace SCAN.UITools
                     ctrl.Maximum = 0xffffffff;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCRetransDisableCounter:
+                case IBCode.NwkTurtleConfig:
                     elc = new EnumListControl();
                     elc.Add(0, "Off");
                     elc.Add(1, "On");
@@ -704,7 +704,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCFixedParent:
+                case IBCode.NwkFixParent:
                     elc = new EnumListControl();
                     elc.Add(0, "Off");
                     elc.Add(1, "On");
@@ -731,14 +731,14 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.LLCTimeSync:
+                case IBCode.NwkNeighborRemoveWhenFail:
                     elc = new EnumListControl();
                     elc.Add(0, "Off");
                     elc.Add(1, "On");
                     elc.LabelVisible = false;
                     newCtrlList.Add(elc);
                     break;
-                case IBCode.LLCAttemptStartTiming:
+                case IBCode.NwkRrecAggreageTime:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.LabelVisible = false;
@@ -747,7 +747,7 @@ namespace SCAN.UITools
                     newCtrlList.Add(ctrl);
                     break;
                 /******** APP *********/
-                case IBCode.APPCH:
+                case IBCode.NwkChannelPage:
                     // APPCH starts with a hidden one-byte field preset to 2, followed by two
                     // channel bytes. The value is therefore always three bytes long.
                     ctrl = new MultiByteControl();
@@ -767,7 +767,7 @@ namespace SCAN.UITools
                     elc.Value = new byte[] { 30 };
                     newCtrlList.Add(elc);
                     break;
-                case IBCode.APPPANID:
+                case IBCode.NwkSsid:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.Maximum = 0xffff;
@@ -776,20 +776,20 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.APPPassPhrase:
+                case IBCode.NwkMasterKey:
                     dc = new DataControl();
                     dc.LabelVisible = false;
                     dc.Length = 16;
                     dc.LittleEndian = false;
                     newCtrlList.Add(dc);
                     break;
-                case IBCode.APPGatewayNum:
+                case IBCode.NwkKeySN:
                     ctrl = new MultiByteControl();
                     ctrl.UnitVisible = false;
                     ctrl.LabelVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.APPGWSearch:
+                case IBCode.NwkHelloReqConfig:
                     ctrl = new MultiByteControl();
                     ctrl.Label = "Interval";
                     ctrl.Length = 2;
@@ -805,7 +805,7 @@ namespace SCAN.UITools
                     ctrl.Maximum = 30000;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.APPGwChange:
+                case IBCode.NwkGwSwithConfig:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.Maximum = 0xffff;
@@ -825,7 +825,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = false;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.APPNetworkform:
+                case IBCode.NwkForceSecurity:
                     elc = new EnumListControl();
                     elc.LabelVisible = false;
                     elc.Add(0, "無し強制");
@@ -833,7 +833,7 @@ namespace SCAN.UITools
                     elc.Add(2, "上位設定");
                     newCtrlList.Add(elc);
                     break;
-                case IBCode.APPStatusIndtvl:
+                case IBCode.NwkRrecCacheTime:
                     ctrl = new MultiByteControl();
                     ctrl.LabelVisible = false;
                     ctrl.UnitVisible = true;
@@ -843,7 +843,7 @@ namespace SCAN.UITools
                     ctrl.Minimum = 3000;
                     newCtrlList.Add(ctrl);
                     break;
-                case IBCode.PhyPLLPowerStandby:
+                case IBCode.MeshAplResponseJitter:
                     ctrl = new MultiByteControl();
                     ctrl.Length = 2;
                     ctrl.Maximum = 0xffff;
@@ -851,38 +851,6 @@ namespace SCAN.UITools
                     ctrl.LabelVisible = false;
                     ctrl.Unit = "[s]";
                     newCtrlList.Add(ctrl);
-                    break;
-                /*** Not Implemented ***/
-                case IBCode.PhyRfSwitch:
-                case IBCode.PhyRxSens:
-                case IBCode.PhyRssi:
-                case IBCode.PhyRxAntennaNum:
-                case IBCode.PhyTxAntennaNum:
-                case IBCode.PhyDiversityMode:
-                case IBCode.PhyTxDcdTime:
-                case IBCode.PhyReg:
-                case IBCode.PhyTimingAdjust:
-                case IBCode.PhyFrequencyStepWidth:
-                case IBCode.PhyCCA:
-                case IBCode.PhyCCAAverage:
-                case IBCode.PhyTimeSync:
-                case IBCode.PhySyncError:
-                case IBCode.PhyBandAnt:
-                case IBCode.PhyTimeSyncAccuracy:
-                case IBCode.PhyTimeSyncMaxError:
-                case IBCode.PhyPayloadData:
-                case IBCode.NwkNetworkJoin:
-                case IBCode.NwkDecryptionKey:
-                case IBCode.NwkPanId:
-                case IBCode.LLCSchKeyfixed:
-                case IBCode.LLCS2LTimeout:
-                case IBCode.LLCBackOffMaxNumCsmaca:
-                case IBCode.LLCCsmacaRetryTimeout:
-                case IBCode.APPNodeType:
-                case IBCode.APPRelativeVersionNumber:
-                case IBCode.APPModelCode:
-                case IBCode.APPMaker:
-                case IBCode.APPSerialNumber:
                     break;
                 default:
                     break;

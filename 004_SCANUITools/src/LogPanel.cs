@@ -17,7 +17,7 @@ namespace SCAN.UITools
         /// </summary>
         private int textLines;
         /// <summary>
-        /// Set in Load, where logList is created.
+        /// Set in Load; lines added before it are shown then.
         /// </summary>
         private bool loaded = false;
 
@@ -71,7 +71,8 @@ namespace SCAN.UITools
         }
 
         /// <summary>
-        /// Null until Load; lines added here reach the box through the Changed event.
+        /// Lines added here reach the box through the Changed event, or at Load for lines added
+        /// before it.
         /// </summary>
         [Browsable(false)]
         public IList<string> LogList
@@ -114,13 +115,15 @@ namespace SCAN.UITools
             {
                 return maximumLines;
             }
-            set { }
+            set { maximumLines = value; }
         }
 
         public LogPanel()
         {
             // 黒地に白
             InitializeComponent();
+            logList = new ListWithChangedEvent<string>();
+            logList.Changed += logListChanged;
             maximumLines = 0;
             this.ForeColor = Color.White;
             this.BackColor = Color.Black;
@@ -141,6 +144,7 @@ namespace SCAN.UITools
             // Detached so emptying the list does not run the handler.
             logList.Changed -= logListChanged;
             logList.Clear();
+            textLines = 0;
             textBox1.Text = "";
             logList.Changed += logListChanged;
         }
@@ -249,10 +253,9 @@ namespace SCAN.UITools
 
         private void LogPanel_Load(object sender, EventArgs e)
         {
-            logList = new ListWithChangedEvent<string>();
-            logList.Changed += logListChanged;
             loaded = true;
             textBox1.Size = this.Size;
+            logListChanged(logList, e);
         }
 
         private void textBox1_SizeChanged(object sender, EventArgs e)

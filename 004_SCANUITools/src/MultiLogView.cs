@@ -163,7 +163,10 @@ namespace SCAN.UITools {
 				return maximumLines;
 			}
 			set {
-				
+				maximumLines = value;
+				foreach(var p in tabs.Values) {
+					((p.Controls[0] as LogPanel)).MaximumLines = value;
+				}
 			}
 		}
 
