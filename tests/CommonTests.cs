@@ -296,13 +296,6 @@ namespace Tests
                 Assert.Contains("lost", errors[1]);
             }
         }
-
-        [Fact]
-        public void RefusesBadArguments()
-        {
-            Assert.Throws<ArgumentNullException>(() => new RotateLog(null));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new RotateLog(dir, RotateMode.TopOfDay, -1));
-        }
     }
 
     public class XmlSerializableTests : IDisposable

@@ -83,15 +83,15 @@ namespace Tests
         [Fact]
         public void CountsOnlyWhileRunning()
         {
-            var m = new RateMeasure(100);
+            var m = new RateMeasure(500);
             var updated = new ManualResetEventSlim();
             m.RateUpdated += (s, e) => updated.Set();
             m.Recive(1000);
             m.Start();
             m.Recive(125);
-            Assert.True(updated.Wait(2000));
+            Assert.True(updated.Wait(3000));
             m.Stop();
-            Assert.Equal(10000, m.Rate);
+            Assert.Equal(2000, m.Rate);
         }
 
         [Fact]

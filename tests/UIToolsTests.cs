@@ -355,7 +355,7 @@ namespace Tests
     {
         class BlankingUpDown : NotEmptyNumericUpDown
         {
-            public void Leave()
+            public void LoseFocus()
             {
                 OnLostFocus(EventArgs.Empty);
             }
@@ -397,7 +397,7 @@ namespace Tests
         {
             var box = new BlankingUpDown { Value = 5 };
             box.Text = "";
-            box.Leave();
+            box.LoseFocus();
             Assert.Equal("5", box.Text);
         }
 
