@@ -417,11 +417,21 @@ namespace Tests
             var read = (Holder)xs.Deserialize(new StringReader(
                 "<Holder><Address>nonsense</Address><EndPoint>1.2.3.4</EndPoint><Color>nocolor</Color></Holder>"));
             Assert.Equal(System.Net.IPAddress.IPv6None, (System.Net.IPAddress)read.Address);
-            Assert.Null(read.EndPoint.Address.ToString());
-            Assert.Equal(-1, read.EndPoint.Port);
+            Assert.Equal(new SerializableEndPoint(), read.EndPoint);
+            Assert.Null(read.EndPoint.ToString());
             Assert.Equal("White", read.Color.ToString());
 
             Assert.Throws<InvalidOperationException>(() => xs.Deserialize(new StringReader("<Holder><Hex>zz</Hex></Holder>")));
+        }
+
+        [Fact]
+        public void AnEmptyEndPointReadsBackAndSoDoTheFieldsAfterIt()
+        {
+            string xml;
+            Holder read = RoundTrip(new Holder { EndPoint = new SerializableEndPoint(), Hex = (ushort)9 }, out xml);
+            Assert.Contains("<EndPoint />", xml);
+            Assert.Equal(new SerializableEndPoint(), read.EndPoint);
+            Assert.Equal(9, (ushort)read.Hex);
         }
 
         [Fact]

@@ -452,6 +452,15 @@ namespace Common
 
         void IXmlSerializable.ReadXml(XmlReader reader)
         {
+            // An empty element means an empty endpoint. Read moves past it, because
+            // ReadStartElement and ReadEndElement would expect content.
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                Address = null;
+                Port = -1;
+                return;
+            }
             reader.ReadStartElement();
             string content = reader.ReadString();
             IPAddress address = null;
@@ -464,8 +473,10 @@ namespace Common
             }
             catch
             {
+                // The address may already be set when only the port fails.
+                address = null;
             }
-            Address = address;
+            Address = (address != null) ? new SerializableIPAddress(address) : null;
             Port = port;
             reader.ReadEndElement();
         }
