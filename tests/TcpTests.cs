@@ -136,6 +136,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ALengthThatArrivesInTwoReadsStillGivesWholePackets()
+        {
+            using (var c = new TcpClient { NoDelay = true })
+            {
+                LoopbackServer.Retry(() => LoopbackServer.TryConnect(c, IPAddress.Loopback, server.Port));
+                server.NextPeer();
+                NetworkStream stream = c.GetStream();
+                stream.Write(new byte[] { 6, 0 }, 0, 2);
+                Thread.Sleep(300);
+                byte[] rest = { 0, 0, 0x21, 0x22, 0x23, 0x24, 0x25, 0x26, 1, 0, 0, 0, 0x7f };
+                stream.Write(rest, 0, rest.Length);
+
+                Assert.Equal(new byte[] { 0x21, 0x22, 0x23, 0x24, 0x25, 0x26 }, Take(server.Received));
+                Assert.Equal(new byte[] { 0x7f }, Take(server.Received));
+            }
+        }
+
+        [Fact]
         public void AClosedPeerIsFoundBySendsAndReported()
         {
             Connect();

@@ -225,12 +225,16 @@ namespace MediaLib.Tcp
                     pingEvent.Set();
                     if (RxData == null)
                     {
-                        // Packet length area
-                        RxLen = BitConverter.ToInt32(LengthField, 0);
-                        if (0 < RxLen)
+                        // Packet length area; the four bytes may come in more than one read.
+                        RxLen += readSize;
+                        if (RxLen == LengthField.Length)
                         {
-                            RxExpected = RxLen;
-                            RxData = new byte[Math.Min(RxExpected, RxInitialBufferSize)];
+                            RxLen = BitConverter.ToInt32(LengthField, 0);
+                            if (0 < RxLen)
+                            {
+                                RxExpected = RxLen;
+                                RxData = new byte[Math.Min(RxExpected, RxInitialBufferSize)];
+                            }
                             RxLen = 0;
                         }
                     }
@@ -242,6 +246,7 @@ namespace MediaLib.Tcp
                         {
                             SendReceiveEvent(RxData);
                             RxData = null;
+                            RxLen = 0;
                         }
                         else if (RxData.Length == RxLen)
                         {
@@ -253,7 +258,7 @@ namespace MediaLib.Tcp
                     {
                         if (RxData == null)
                         {
-                            Socket.BeginReceive(LengthField, 0, LengthField.Length, SocketFlags.None, asyncCallback, Socket);
+                            Socket.BeginReceive(LengthField, RxLen, LengthField.Length - RxLen, SocketFlags.None, asyncCallback, Socket);
                         }
                         else
                         {
