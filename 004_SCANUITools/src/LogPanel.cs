@@ -181,12 +181,12 @@ namespace SCAN.UITools
             {
                 if (maximumLines > 0)
                 {
-                    // With maximumLines 100 and 103 entries, the 3 oldest are dropped, textLines
-                    // falls by 3 and the box is rebuilt.
+                    // With maximumLines 100 and 103 entries, the 3 oldest are dropped and the box
+                    // is rebuilt from the 100 left, so textLines becomes 100.
                     int removed = logList.Count - maximumLines;
                     if (removed > 0)
                     {
-                        textLines -= removed;
+                        textLines = maximumLines;
                         for (int i = 0; i < removed; i++)
                         {
                             logList.RemoveAt(0);
