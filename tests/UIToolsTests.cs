@@ -348,19 +348,15 @@ namespace Tests
             Assert.Equal(new[] { "line 3", "line 4", "line 5" }, a.LogList);
             Assert.Equal(Lines("line 3", "line 4", "line 5"), a.Controls[0].Text);
             Assert.Equal(Lines("line 3", "line 4", "line 5"), Panel("c").Controls[0].Text);
+
+            view.MaximumLines = 0;
+            view.AddLog("a", "line 6");
+            Assert.Equal(Lines("line 3", "line 4", "line 5", "line 6"), Panel("a").Controls[0].Text);
         }
     }
 
     public class SmallControlTests
     {
-        class BlankingUpDown : NotEmptyNumericUpDown
-        {
-            public void LoseFocus()
-            {
-                OnLostFocus(EventArgs.Empty);
-            }
-        }
-
         class Node : Item
         {
             public Node(string key, double x, double y, double s) : base(key, x, y, s) { }
@@ -395,10 +391,26 @@ namespace Tests
         [Fact]
         public void NotEmptyNumericUpDownRefillsABlankBox()
         {
-            var box = new BlankingUpDown { Value = 5 };
-            box.Text = "";
-            box.LoseFocus();
-            Assert.Equal("5", box.Text);
+            using (var form = new Form())
+            {
+                var box = new NotEmptyNumericUpDown { Value = 5 };
+                var hex = new NotEmptyNumericUpDown { Hexadecimal = true, Maximum = 255, Value = 0xAB };
+                var other = new TextBox();
+                form.Controls.AddRange(new Control[] { box, hex, other });
+                form.Show();
+                foreach (NumericUpDown blanked in new[] { box, hex })
+                {
+                    // Emptied in its text box as keys would, then left.
+                    blanked.Focus();
+                    Application.DoEvents();
+                    blanked.Controls.OfType<TextBox>().Single().Text = "";
+                    other.Focus();
+                    Application.DoEvents();
+                }
+                Assert.Equal("5", box.Text);
+                Assert.Equal("AB", hex.Text);
+                Assert.Equal(0xAB, hex.Value);
+            }
         }
 
         [Fact]

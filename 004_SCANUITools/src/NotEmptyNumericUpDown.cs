@@ -12,11 +12,11 @@ namespace SCAN.UITools
 
         protected override void OnLostFocus(EventArgs e)
         {
-            // Refill a blank box with Value before base handling; UserEdit false marks it
-            // unedited.
+            // Refill a blank box with Value, in hexadecimal when the box shows it, before base
+            // handling; UserEdit false marks it unedited.
             if (string.IsNullOrEmpty(Text))
             {
-                Text = Value.ToString();
+                Text = Hexadecimal ? ((long)Value).ToString("X") : Value.ToString();
                 UserEdit = false;
             }
             base.OnLostFocus(e);
