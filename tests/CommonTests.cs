@@ -116,6 +116,14 @@ namespace Tests
             raw[2] = 0xcc;
             Assert.Equal(new byte[] { 0x01, 0xab, 0xcc }, raw);
             Assert.Throws<NotSupportedException>(() => raw.Add(0));
+
+            var empty = new RawData();
+            Assert.Equal(new byte[0], empty);
+            Assert.Empty((System.Collections.IEnumerable)empty);
+            bool contains = empty.Contains(0);
+            Assert.False(contains);
+            Assert.Equal(-1, empty.IndexOf(0));
+            empty.CopyTo(new byte[1], 0);
         }
 
         [Fact]
@@ -281,6 +289,15 @@ namespace Tests
         }
 
         [Fact]
+        public void AFileThatCannotBeZippedIsKept()
+        {
+            Directory.CreateDirectory(InDir("2000-01-02.zip"));
+            File.WriteAllText(InDir("2000-01-02.txt"), "old");
+            new TestRotateLog(dir, 0).Dispose();
+            Assert.Equal("old", File.ReadAllText(InDir("2000-01-02.txt")));
+        }
+
+        [Fact]
         public void AFileThatCannotOpenRaisesLogError()
         {
             Directory.CreateDirectory(InDir(Tomorrow + ".txt"));
@@ -294,6 +311,12 @@ namespace Tests
                 Assert.Equal(2, errors.Count);
                 Assert.Contains(Tomorrow + ".txt", errors[0]);
                 Assert.Contains("lost", errors[1]);
+
+                // The next rotation opens its file although the last one failed.
+                string dayAfter = DateTime.Now.AddDays(2).ToString("yyyy-MM-dd");
+                log.Rotate(DateTime.Now.AddDays(2));
+                log.Write(DateTime.Now, "label", "found");
+                Assert.Contains(",label,found", File.ReadAllText(InDir(dayAfter + ".txt")));
             }
         }
     }
@@ -332,13 +355,18 @@ namespace Tests
         [Fact]
         public void SettingsAreWrittenAndReadBack()
         {
-            var settings = new Settings { Title = "t", Count = 3, Items = new Item[] { new NamedItem { Name = "n", Number = 7 } } };
+            var settings = new Settings { Title = "t", Count = 3, Items = new Item[] { new NamedItem { Name = "n", Number = 7 }, null } };
             Assert.True(settings.Serialize(path));
 
             var read = (Settings)XmlSerializable.Deserialize(path, typeof(Settings), new[] { typeof(NamedItem) });
             Assert.Equal("t", read.Title);
             Assert.Equal(3, read.Count);
             Assert.Equal(7, ((NamedItem)read.Items[0]).Number);
+
+            Assert.True(new Settings { Title = "no items" }.Serialize(path));
+            read = (Settings)XmlSerializable.Deserialize(path, typeof(Settings));
+            Assert.Equal("no items", read.Title);
+            Assert.Null(read.Items);
         }
 
         [Fact]
@@ -357,11 +385,16 @@ namespace Tests
         public void PlainSettingsReadBackThroughEveryForm()
         {
             Assert.True(new Settings { Title = "plain", Count = 2, Items = new Item[0] }.Serialize(path));
-            Assert.Equal("plain", ((Settings)XmlSerializable.Deserialize(path, typeof(Settings))).Title);
+            // Another reader that lets others only read does not keep the settings from loading.
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal("plain", ((Settings)XmlSerializable.Deserialize(path, typeof(Settings))).Title);
+                Assert.Equal("plain", ((Settings)XmlSerializable.Deserialize(path, typeof(Settings), new Type[0])).Title);
 
-            object val;
-            Assert.True(XmlSerializable.Deserialize(path, typeof(Settings), out val));
-            Assert.Equal(2, ((Settings)val).Count);
+                object val;
+                Assert.True(XmlSerializable.Deserialize(path, typeof(Settings), out val));
+                Assert.Equal(2, ((Settings)val).Count);
+            }
         }
     }
 

@@ -109,10 +109,11 @@ namespace Common
             }
             else//ホストビッグ
             {
-                data[index] = (byte)(value);
-                data[index + 1] = (byte)(value >> 8);
-                data[index + 2] = (byte)(value >> 16);
-                data[index + 3] = (byte)(value >> 24);
+                // Shifts do not depend on the host order, so network order is written the same way.
+                data[index] = (byte)(value >> 24);
+                data[index + 1] = (byte)(value >> 16);
+                data[index + 2] = (byte)(value >> 8);
+                data[index + 3] = (byte)(value);
             }
         }
 
@@ -210,10 +211,11 @@ namespace Common
             }
             else//Max little
             {
-                data[index] = (byte)(value >> 24);
-                data[index + 1] = (byte)(value >> 16);
-                data[index + 2] = (byte)(value >> 8);
-                data[index + 3] = (byte)(value);
+                // Shifts do not depend on the host order, so little-endian is written the same way.
+                data[index] = (byte)(value);
+                data[index + 1] = (byte)(value >> 8);
+                data[index + 2] = (byte)(value >> 16);
+                data[index + 3] = (byte)(value >> 24);
             }
         }
 

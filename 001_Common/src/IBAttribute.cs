@@ -406,14 +406,15 @@ namespace Common
             return str.ToString();
         }
 
-        public static int ConvertToInterval(byte value)
+        public static long ConvertToInterval(byte value)
         {
             // The low 5 bits are a mantissa and the top 3 bits choose a scale of 32 to the power
             // grade, so the result is (m + 2) * 32^g - 1, e.g. 0x21 gives m = 1, g = 1 and (1 + 2)
             // * 32 - 1 = 95.
             int exponential = value & 0x1F;
             int grade = (value >> 5) & 0x07;
-            return ((exponential + 2) * (1 << (grade * 5))) - 1;
+            // A long holds grades 6 and 7, whose scales of 2^30 and 2^35 overflow an int.
+            return ((exponential + 2) * (1L << (grade * 5))) - 1;
         }
     }
 }

@@ -14,6 +14,7 @@ namespace Common
         private static readonly string LogTimeFormat;
         private static DateTimeFormatInfo LogTimeFormatInfo;
         private StreamWriter sw;
+        private readonly object syncObj = new object();
 
         /// <summary>
         /// ログ出力先
@@ -92,9 +93,9 @@ namespace Common
         /// </summary>
         public void Close()
         {
-            if (this.sw != null)
+            lock (syncObj)
             {
-                lock (sw)
+                if (this.sw != null)
                 {
                     try
                     {
@@ -166,10 +167,13 @@ namespace Common
         /// <param name="msg">メッセージ文字列</param>
         private void write(string msg)
         {
-            // Locks on the writer itself; Close uses the same object, so concurrent writes and
-            // Close are serialized while sw is non-null.
-            lock (sw)
+            // Close takes the same lock, so a writer that waited for it finds sw cleared and skips.
+            lock (syncObj)
             {
+                if (sw == null)
+                {
+                    return;
+                }
                 try
                 {
                     sw.WriteLine(msg);
@@ -180,8 +184,11 @@ namespace Common
                     Console.WriteLine(DateTime.Now + "E,ログ出力失敗.ログ出力を停止しますm(__)m....");
                     try
                     {
-                        sw.Flush();
+                        // Close flushes first and releases the file even when that flush fails.
                         sw.Close();
+                    }
+                    catch (Exception)
+                    {
                     }
                     finally
                     {

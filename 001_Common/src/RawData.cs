@@ -48,9 +48,10 @@ namespace Common
 			}
 			catch (Exception e)
 			{
-				// A failed copy is only printed. Data stays null if length is negative, or holds
-				// zeros if offset or length run past the source.
+				// A failed copy is printed and thrown on, so the caller never gets an object of
+				// zeros or null Data in place of the source's bytes.
 				Console.WriteLine(e);
+				throw;
 			}
 		}
 		/// <summary>
@@ -206,7 +207,7 @@ namespace Common
 
         public bool Contains(byte item)
         {
-            return Data.Contains(item);
+            return Data != null && Data.Contains(item);
         }
 
         public bool IsReadOnly
@@ -224,12 +225,16 @@ namespace Common
 
         public void CopyTo(byte[] array, int arrayIndex)
         {
-            Array.Copy(Data, 0, array, arrayIndex, Data.Length);
+            // Null Data copies nothing, as Count is zero.
+            if (Data != null)
+            {
+                Array.Copy(Data, 0, array, arrayIndex, Data.Length);
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            for (int i = 0; i < Data.Length; i++)
+            for (int i = 0; i < Count; i++)
             {
                 yield return Data[i];
             }
@@ -237,7 +242,7 @@ namespace Common
 
         IEnumerator<byte> IEnumerable<byte>.GetEnumerator()
         {
-            for (int i = 0; i < Data.Length; i++)
+            for (int i = 0; i < Count; i++)
             {
                 yield return Data[i];
             }
@@ -276,7 +281,7 @@ namespace Common
 
         public int IndexOf(byte item)
         {
-            for (int i = 0; i < Data.Length; i++)
+            for (int i = 0; i < Count; i++)
             {
                 if (Data[i] == item)
                     return i;
@@ -318,7 +323,8 @@ namespace Common
             reader.ReadStartElement();
 
             string s = reader.ReadString();
-            string[] strs = s.Split(',');
+            // Empty text is an empty array; Split would make it one token that fails to parse.
+            string[] strs = (s.Length == 0) ? new string[0] : s.Split(',');
             byte[] data = new byte[strs.Length];
             try
             {

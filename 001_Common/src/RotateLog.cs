@@ -225,14 +225,14 @@ namespace Common
             }
             catch (Exception e)
             {
+                // The raw file is kept when zipping failed, so its lines are not lost.
                 LogError(string.Format("ファイル圧縮失敗:{0}->{1}\n{2}", filename, compressname, e.ToString()));
+                return;
             }
 
             //圧縮されていない生ファイルを削除
             try
             {
-                // The raw file is deleted even if zipping failed, so a failed compression loses
-                // that file's lines.
                 File.Delete(filename);
             }
             catch (Exception e)
@@ -257,7 +257,8 @@ namespace Common
             //次回実施日時を決定し、タイマーオブジェクトを作る
             t = new System.Threading.Timer
             (
-                (o) => { RotateFile(next); },
+                // Rotation replaces the writer, so it holds the lock that Write takes.
+                (o) => { lock (syncObj) { RotateFile(next); } },
                 null,
                 (long)((next - CurrentTime).TotalMilliseconds),
                 Timeout.Infinite
@@ -346,7 +347,10 @@ namespace Common
             string oldTime = CurrentTimeString;
 
             //今まで開いていたファイルをクローズ
-            sw.Close();
+            if (sw != null)
+            {
+                sw.Close();
+            }
             sw = null;
             // firstWrite is set back here so that a failed open below is reported once by the next
             // Write.

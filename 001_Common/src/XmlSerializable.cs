@@ -23,8 +23,8 @@ namespace Common {
 				Type t = this.GetType();
 				// Array-typed properties contribute the runtime type of each element as an extra
 				// serializer type, so subclasses stored in an array can be written. Duplicates are
-				// added as many times as they occur, and a null array or null element throws and
-				// makes the call return false.
+				// added as many times as they occur; a null array or null element adds nothing, as
+				// the serializer writes nulls itself.
 				System.Reflection.PropertyInfo[ ] info = this.GetType( ).GetProperties( );
 				LinkedList<Type> typelist = new LinkedList<Type>();
 				foreach (System.Reflection.PropertyInfo prop in info)
@@ -33,9 +33,12 @@ namespace Common {
 					if (prop.PropertyType.IsArray)
                     {
 
-						foreach (var value in (prop.GetValue( this, null ) as System.Collections.IEnumerable))
+						foreach (var value in (prop.GetValue( this, null ) as System.Collections.IEnumerable) ?? new object[0])
 						{
-							typelist.AddLast( value.GetType() );
+							if (value != null)
+							{
+								typelist.AddLast( value.GetType() );
+							}
 						}
 					}
 				}
@@ -83,7 +86,7 @@ namespace Common {
 			try {
 				XmlSerializer xs = null;
 				xs = new XmlSerializer( type );
-				fs = new FileStream( FileName, FileMode.Open );
+				fs = new FileStream( FileName, FileMode.Open, FileAccess.Read );
 				val = (XmlSerializable)xs.Deserialize( fs );
 			} catch ( Exception ) {
 				// Any failure, including a missing file or malformed XML, yields a freshly
@@ -114,7 +117,7 @@ namespace Common {
 			try {
 				type.GetProperties( );
 				XmlSerializer xs = new XmlSerializer( type );
-				fs = new FileStream( FileName, FileMode.Open );
+				fs = new FileStream( FileName, FileMode.Open, FileAccess.Read );
 				val = xs.Deserialize( fs );
 				if ( val is XmlSerializable ) {
 					(val as XmlSerializable).SetDefaultValue( );
@@ -144,7 +147,7 @@ namespace Common {
 			try {
 				type.GetProperties( );
 				XmlSerializer xs = new XmlSerializer( type, extraTypes );
-				using ( FileStream fs = new FileStream( FileName, FileMode.Open ) ) {
+				using ( FileStream fs = new FileStream( FileName, FileMode.Open, FileAccess.Read ) ) {
 					val = (XmlSerializable)xs.Deserialize( fs );
 				}
 			} catch ( ArgumentOutOfRangeException ) {

@@ -98,9 +98,9 @@ namespace Common
         /// </summary>
         public SerializableIPAddress()
         {
-            // The parameterless constructor is required by XmlSerializer; IPv6None is the
-            // placeholder until ReadXml replaces it.
-            ipAddress = IPAddress.IPv6None;
+            // The parameterless constructor is required by XmlSerializer; a copy of IPv6None is
+            // the placeholder until ReadXml replaces it, so setting ScopeId leaves the shared one.
+            ipAddress = new IPAddress(IPAddress.IPv6None.GetAddressBytes());
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace SCAN.UITools
         [DefaultValue(1)]
         public int Interval
         {
-            get { return IBAttribute.ConvertToInterval(Value); }
+            get { return (int)IBAttribute.ConvertToInterval(Value); }
             set
             {
                 int interval = Math.Max(minimumInterval, Math.Min(maximumInterval, value));
