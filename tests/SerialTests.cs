@@ -29,7 +29,7 @@ namespace Tests
         [DllImport("libc")] static extern int poll(ref PollFd fds, uint nfds, int timeout);
         [DllImport("libc")] static extern int close(int fd);
 
-        readonly int master;
+        int master;
         public readonly string SlavePath;
 
         public PtyPair()
@@ -61,9 +61,11 @@ namespace Tests
             return got.ToArray();
         }
 
+        /// <summary>Closes the device side once, as a device that goes away.</summary>
         public void Dispose()
         {
-            close(master);
+            if (master >= 0) close(master);
+            master = -1;
         }
     }
 
@@ -171,6 +173,16 @@ namespace Tests
 
             Start(SerialMode.RFC1662Long);
             Assert.False(serial.Send(null));
+        }
+
+        [Fact]
+        public void SendsAfterTheDeviceWentAwayReturnFalse()
+        {
+            Start(SerialMode.RFC1662);
+            pty.Dispose();
+            Assert.False(serial.Send(new byte[] { 1 }));
+            Assert.False(serial.IsOpen);
+            Assert.False(serial.Send(new byte[] { 2 }));
         }
     }
 }

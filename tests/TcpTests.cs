@@ -172,14 +172,41 @@ namespace Tests
         }
 
         [Fact]
-        public void PingsFindAClosedPeerWithoutSends()
+        public void APeerThatClosesIsReportedWithoutSendsOrPings()
         {
             Connect();
-            client.PingIntervalMilliSec = 50;
             Assert.True(client.Start());
             server.NextPeer().Close();
 
-            Assert.True(disconnected.Wait(5000));
+            Assert.True(disconnected.Wait(2000));
+            Assert.False(client.IsOpen);
+        }
+
+        [Fact]
+        public void AnIdleLinkSendsEmptyPacketsAsPings()
+        {
+            var peer = new TcpListener(IPAddress.Loopback, 0);
+            peer.Start();
+            try
+            {
+                Assert.True(Client(((IPEndPoint)peer.LocalEndpoint).Port).Open());
+                client.PingIntervalMilliSec = 50;
+                Assert.True(client.Start());
+                using (TcpClient accepted = peer.AcceptTcpClient())
+                {
+                    accepted.ReceiveTimeout = 5000;
+                    byte[] pings = new byte[8];
+                    for (int got = 0; got < pings.Length; )
+                    {
+                        got += accepted.GetStream().Read(pings, got, pings.Length - got);
+                    }
+                    Assert.Equal(new byte[8], pings);
+                }
+            }
+            finally
+            {
+                peer.Stop();
+            }
         }
 
         [Fact]

@@ -171,7 +171,7 @@ namespace MediaLib.Serial
 		// send data with RFC1662 
         private bool sendRFC1662(byte[] data)
         {
-            if (!serialPort.IsOpen)
+            if (serialPort == null || !serialPort.IsOpen)
             {
                 return false;
             }
@@ -319,7 +319,6 @@ namespace MediaLib.Serial
                                 bufSize *= 2;
                             }
                             Console.WriteLine("serial buffer stretch {0:d}->{1:d}", rxBuf.Length, bufSize);
-                            bufSize *= 2;
                             byte[] replace = new byte[bufSize];
                             rxBuf.CopyTo(replace, 0);
                             rxBuf = replace;
@@ -369,7 +368,6 @@ namespace MediaLib.Serial
                                 {
                                     bufSize *= 2;
                                 }
-                                bufSize *= 2;
                                 byte[] replace = new byte[bufSize];
                                 rxBuf.CopyTo(replace, 0);
                                 rxBuf = replace;

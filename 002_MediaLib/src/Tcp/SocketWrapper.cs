@@ -266,6 +266,11 @@ namespace MediaLib.Tcp
                         }
                     }
                 }
+                else if (IsOpen) // The peer closed the connection.
+                {
+                    Close();
+                    SendDisconnectEvent();
+                }
             }
             catch
             {

@@ -90,6 +90,18 @@ namespace MediaLib.Tcp
                 }
                 catch (Exception)
                 {
+                    // A failed accept, such as a client that reset during the handshake, is
+                    // dropped, and the listener goes on accepting.
+                    try
+                    {
+                        if (Started)
+                        {
+                            Socket.BeginAccept(callback, Socket);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }
@@ -115,9 +127,9 @@ namespace MediaLib.Tcp
             Callback cb = new Callback(TcpConnected);
             foreach (KeyValuePair<IPAddress, int> kvp in ListenAddrs)
             {
+                Socket socket = null;
                 try
                 {
-                    Socket socket = null;
                     if (kvp.Key.AddressFamily == AddressFamily.InterNetwork || kvp.Key.AddressFamily == AddressFamily.InterNetworkV6)
                     {
                         socket = new Socket(kvp.Key.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
@@ -133,6 +145,11 @@ namespace MediaLib.Tcp
                 }
                 catch (Exception)
                 {
+                    // A socket that failed to bind is not in ListenSocket, so Stop does not close it.
+                    if (socket != null)
+                    {
+                        socket.Close();
+                    }
                     Stop();
                     return false;
                 }
