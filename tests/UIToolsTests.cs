@@ -151,6 +151,14 @@ namespace Tests
             offset = 0;
             c.SetValue(new byte[] { 1 }, ref offset);
             Assert.Equal(new byte[] { 1 }, c.Value);
+
+            // An enum of another underlying type is listed by its byte values, unless one is larger.
+            var modes = new EnumListControl();
+            Assert.True(modes.Add(typeof(RotateMode)));
+            offset = 0;
+            Assert.True(modes.VerifyValue(new byte[] { (byte)RotateMode.TopOfMonth }, ref offset));
+            Assert.False(modes.Add(typeof(IBSupportedFlag)));
+            Assert.False(modes.VerifyValue(new byte[] { (byte)IBSupportedFlag.Gw }, ref offset));
         }
 
         [Fact]

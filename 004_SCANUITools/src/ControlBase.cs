@@ -79,7 +79,7 @@ namespace SCAN.UITools {
 				if(unitVisible != value) {
 					unitVisible = value;
 					if(UnitControl != null) UnitControl.Visible = value;
-					OnLabelVisibleChanged(null);
+					OnUnitVisibleChanged(null);
 				}
 			}
 		}

@@ -285,8 +285,8 @@ namespace SCAN.UITools
             }
 
             bool init = (this.comboBox1.Items.Count == 0);
-            // Every name is checked before any is added, so a single clash rejects the whole enum
-            // and the list stays as it was.
+            // Every name and value is checked before any is added, so a single clash or a value
+            // beyond a byte rejects the whole enum and the list stays as it was.
             foreach (object each in Enum.GetValues(enumType))
             {
                 string name = each.ToString();
@@ -294,15 +294,25 @@ namespace SCAN.UITools
                 {
                     return false; //목록에 이미 존재
                 }
+                // A constant that does not fit in a byte cannot be listed either.
+                decimal number = Convert.ToDecimal(each);
+                if (number < byte.MinValue || number > byte.MaxValue)
+                {
+                    return false;
+                }
             }
 
             foreach (object each in Enum.GetValues(enumType))
             {
-                // Unboxing to byte only works for enums whose underlying type is byte. Any other
-                // underlying type throws InvalidCastException on the first constant, before
-                // anything has been added.
-                byte value = (byte)each;
+                // Converted, not unboxed, so an enum of any underlying type can be added.
+                byte value = Convert.ToByte(each);
                 string text = each.ToString();
+                // Names that share a value give that value once for each of them, each time under
+                // the same name, so that name is added once.
+                if (this.Items.ContainsKey(text))
+                {
+                    continue;
+                }
                 this.Items.Add(text, value);
                 this.comboBox1.Items.Add(text);
             }
@@ -341,8 +351,9 @@ namespace SCAN.UITools
                 {
                     // As in the enum overload, the first item is auto-selected only when the list
                     // started empty.
-                    this.comboBox1.SelectedIndex = 0;
+                    // val is set first, so the selection raises nothing and ValueChanged comes once.
                     this.val = value;
+                    this.comboBox1.SelectedIndex = 0;
                     OnValueChanged(null);
                 }
             }

@@ -102,8 +102,8 @@ namespace SCAN.UITools
             {
                 this.groupBox1.Text = value;
                 // The title affects the minimum width, so the size is recomputed with the current
-                // client area.
-                SetSize(this.groupBox1.ClientRectangle.Width, this.groupBox1.ClientRectangle.Height);
+                // content size, the group box less the margins that SetSize adds.
+                SetSize(this.groupBox1.Width - 6, this.groupBox1.Height - 6);
             }
         }
 

@@ -180,7 +180,9 @@ namespace SCAN.UITools {
 		/// <param name="item">The item to search for in the collection</param>
 		/// <returns>Flag determining whether collection contains specified item</returns>
 		public bool Contains(T item) {
-			return list.Contains(item);
+			lock(SyncObject) {
+				return list.Contains(item);
+			}
 		}
 
 		/// <summary>

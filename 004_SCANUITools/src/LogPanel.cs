@@ -216,7 +216,7 @@ namespace SCAN.UITools
                 if (logList.Count == 0)
                 {
                     textLines = 0;
-                    textBox1.Text = "";
+                    textBox1.Invoke(new Action(() => textBox1.Text = ""));
                 }
                 else
                 {

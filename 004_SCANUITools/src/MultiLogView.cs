@@ -216,6 +216,9 @@ namespace SCAN.UITools {
 			return true;
 		}
 		public void ClearKey() {
+			foreach(var p in tabs.Values) {
+				p.Dispose();
+			}
 			tabs.Clear();
 			tabControl1.Controls.Clear();
 		}
@@ -225,6 +228,7 @@ namespace SCAN.UITools {
 		public bool RemoveKey(string key) {
 			if(tabs.ContainsKey(key)) {
 				tabControl1.Controls.Remove(tabs[key]);
+				tabs[key].Dispose();
 				tabs.Remove(key);
 				return true;
 			}
