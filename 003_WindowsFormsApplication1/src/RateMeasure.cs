@@ -49,7 +49,8 @@ namespace WindowsFormsApplication1
             // Chunks reported while stopped are dropped and never counted.
             if (running)
             {
-                lengthByte += length;
+                // Recive runs on the network thread, so the count is added and taken atomically.
+                Interlocked.Add(ref lengthByte, length);
             }
         }
 
@@ -75,8 +76,7 @@ namespace WindowsFormsApplication1
                 // Bytes per window of slideTime milliseconds, times 8 for bits, scaled to one
                 // second. Example: 5000 bytes in a 500 ms window gives 5000*8/500*1000 = 80000
                 // bits per second.
-                Rate = ((double)lengthByte) * 8 / slideTime * 1000;
-                lengthByte = 0;
+                Rate = ((double)Interlocked.Exchange(ref lengthByte, 0)) * 8 / slideTime * 1000;
                 // Listeners run on the measuring thread, not the caller's thread.
                 OnRateUpdated(new EventArgs());
             }
