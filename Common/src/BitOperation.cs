@@ -32,7 +32,7 @@ namespace Common
             // x & -x isolates the lowest set bit; subtracting 1 leaves one set bit per trailing
             // zero. For example, 12 gives 4 - 1 = 3, which has two bits set, so the result is 2.
             // Zero gives -1, which has 32 bits set, so the result is 32.
-            return GetSetBits((x & -1 * x) - 1);
+            return GetSetBits((x & -x) - 1);
         }
 
         /// <summary>

@@ -202,7 +202,7 @@ namespace Common
         {
             // Max little
             // Host little
-            if (BitConverter.IsLittleEndian == true)
+            if (BitConverter.IsLittleEndian)
             {
                 data[index] = (byte)(value);
                 data[index + 1] = (byte)(value >> 8);

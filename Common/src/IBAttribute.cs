@@ -46,11 +46,8 @@ namespace Common
 
         public static IBAttribute GetAttribute(IBCode ib)
         {
-            IBAttribute ret = null;
-            if (!IBAttribute.AttributeList.TryGetValue(ib, out ret))
-            {
-                ret = null;
-            }
+            IBAttribute ret;
+            IBAttribute.AttributeList.TryGetValue(ib, out ret);
             return ret;
         }
 

@@ -64,8 +64,6 @@ namespace Common
         /// <returns>解析に成功した場合はtrue</returns>
         public static bool TryParseLogTime(string s, out DateTime t)
         {
-            // If parsing fails, t ends up as DateTime.MinValue, not this preset value.
-            t = DateTime.Now;
             return DateTime.TryParse(s, LogTimeFormatInfo, DateTimeStyles.None, out t);
         }
         
@@ -149,12 +147,12 @@ namespace Common
             // Line format is "yyyy/MM/dd HH:mm:ss.fff,label,msg".
             string str = string.Format("{0},{1}", time.ToString(LogTimeFormat), msg);
             //ログにファイル出力を行うとき
-            if ((sw != null) && ((int)(output & LogOutput.File) != 0) == true)
+            if ((sw != null) && ((output & LogOutput.File) != 0))
             {
-                new Action<string>(write).Invoke(str);
+                write(str);
             }
             // ログにコンソール出力を行うとき
-            if ((int)(output & LogOutput.Console) != 0)
+            if ((output & LogOutput.Console) != 0)
             {
                 Console.WriteLine(str);
             }

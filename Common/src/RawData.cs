@@ -93,13 +93,13 @@ namespace Common
 
 			// The bytes are copied out of data, so later writes to the caller's buffer do not
 			// reach this instance.
-			RawData daen = new RawData(data, index, length);
+			RawData rawData = new RawData(data, index, length);
 
 			// index advances only when a value is returned. A null result leaves the caller's
 			// position unchanged.
 			index = index + length;
 
-			return daen;
+			return rawData;
 		}
 
 		public override bool Serialize(byte[] data, ref int index)

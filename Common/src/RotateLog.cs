@@ -62,7 +62,7 @@ namespace Common
         public event LogErrorHandler LogError = ((s) => { });
 
         //タイマーイベント
-        Timer t = null;
+        Timer rotateTimer = null;
 
         //ログ変化イベント
         public event EventHandler LogChanged;
@@ -248,14 +248,14 @@ namespace Common
         protected void SetRotateTimer(DateTime next)
         {
             //タイマー解放
-            if (t != null)
+            if (rotateTimer != null)
             {
-                t.Dispose();
-                t = null;
+                rotateTimer.Dispose();
+                rotateTimer = null;
             }
 
             //次回実施日時を決定し、タイマーオブジェクトを作る
-            t = new System.Threading.Timer
+            rotateTimer = new System.Threading.Timer
             (
                 // Rotation replaces the writer, so it holds the lock that Write takes.
                 (o) => { lock (syncObj) { RotateFile(next); } },
@@ -535,10 +535,10 @@ namespace Common
 
         public void Dispose()
         {
-            if (t != null)
+            if (rotateTimer != null)
             {
-                t.Dispose();
-                t = null;
+                rotateTimer.Dispose();
+                rotateTimer = null;
             }
 
             if (sw != null)

@@ -20,7 +20,6 @@ namespace Common {
 			FileStream fs = null;
 
 			try {
-				Type t = this.GetType();
 				// Array-typed properties contribute the runtime type of each element as an extra
 				// serializer type, so subclasses stored in an array can be written. Duplicates are
 				// added as many times as they occur; a null array or null element adds nothing, as
@@ -84,8 +83,7 @@ namespace Common {
 			XmlSerializable val = null;
 			FileStream fs = null;
 			try {
-				XmlSerializer xs = null;
-				xs = new XmlSerializer( type );
+				XmlSerializer xs = new XmlSerializer( type );
 				fs = new FileStream( FileName, FileMode.Open, FileAccess.Read );
 				val = (XmlSerializable)xs.Deserialize( fs );
 			} catch ( Exception ) {
@@ -115,7 +113,6 @@ namespace Common {
 			val = null;
 			FileStream fs = null;
 			try {
-				type.GetProperties( );
 				XmlSerializer xs = new XmlSerializer( type );
 				fs = new FileStream( FileName, FileMode.Open, FileAccess.Read );
 				val = xs.Deserialize( fs );
@@ -145,13 +142,10 @@ namespace Common {
 		public static XmlSerializable Deserialize( string FileName, Type type, Type[ ] extraTypes ) {
 			XmlSerializable val = null;
 			try {
-				type.GetProperties( );
 				XmlSerializer xs = new XmlSerializer( type, extraTypes );
 				using ( FileStream fs = new FileStream( FileName, FileMode.Open, FileAccess.Read ) ) {
 					val = (XmlSerializable)xs.Deserialize( fs );
 				}
-			} catch ( ArgumentOutOfRangeException ) {
-				val = Activator.CreateInstance( type ) as XmlSerializable;
 			} catch ( Exception ) {
 				val = Activator.CreateInstance( type ) as XmlSerializable;
 			}
