@@ -29,7 +29,7 @@ namespace MediaLib
         {
             if (DisconnectCallback != null)
             {
-                DisconnectCallback.BeginInvoke(this, EndAccept, DisconnectCallback);
+                DisconnectCallback.BeginInvoke(this, EndSendEvent, DisconnectCallback);
             }
         }
         protected void SendReceiveEvent(byte[] Data)
@@ -39,7 +39,7 @@ namespace MediaLib
                 RxCallback(this, Data);
             }
         }
-        private void EndAccept(IAsyncResult ar)
+        private void EndSendEvent(IAsyncResult ar)
         {
             if (ar.AsyncState == DisconnectCallback)
             {

@@ -26,7 +26,7 @@ namespace MediaLib.Serial
 
         public event EventHandler SerialBufferError;
 
-        private object synobj = new object();
+        private object syncObj = new object();
 
         public Serial(String portName, RxCallback rx, ConnectionCallback disconnect, SerialMode m = SerialMode.RFC1662, int rate = 115200, int initBufSize = 1024)
             : base(rx, disconnect)
@@ -77,10 +77,6 @@ namespace MediaLib.Serial
             try
             {
                 serialPort.Close();
-                return true;
-            }
-            catch (System.InvalidOperationException)
-            {
                 return true;
             }
             catch (Exception)
@@ -213,15 +209,15 @@ namespace MediaLib.Serial
             try
             {
                 int capa = 5 + data.Length;
-                if (data.Length > 255)
+                if (data.Length > byte.MaxValue)
                 {
                     return false;
                 }
-                if (data.Length == 16 || data.Length == 3 || data.Length == 2 || data.Length == 22)
+                if (data.Length == (byte)BisyncEsc.DLE || data.Length == (byte)BisyncEsc.ETX || data.Length == (byte)BisyncEsc.STX || data.Length == (byte)BisyncEsc.SYN)
                 {
                     capa++;
                 }
-                capa += data.Count(b => b == 16 || b == 3 || b == 2 || b == 22);
+                capa += data.Count(b => b == (byte)BisyncEsc.DLE || b == (byte)BisyncEsc.ETX || b == (byte)BisyncEsc.STX || b == (byte)BisyncEsc.SYN);
                 
                 byte[] buf = new byte[capa];
                 buf[0] = (byte)BisyncEsc.SYN;
@@ -229,7 +225,7 @@ namespace MediaLib.Serial
                 buf[2] = (byte)BisyncEsc.STX;
                 int idx = 3; 
                 
-                if (data.Length == 16 || data.Length == 3 || data.Length == 2 || data.Length == 22)
+                if (data.Length == (byte)BisyncEsc.DLE || data.Length == (byte)BisyncEsc.ETX || data.Length == (byte)BisyncEsc.STX || data.Length == (byte)BisyncEsc.SYN)
                 {
                     buf[3] = (byte)BisyncEsc.DLE;
                     idx++;
@@ -260,7 +256,7 @@ namespace MediaLib.Serial
 		// send data with RFC1662Long
         private bool sendRFC1662Long(byte[] data)
         {
-            if (data == null || data.Length > 65535)
+            if (data == null || data.Length > ushort.MaxValue)
             {
                 return false;
             }
@@ -294,7 +290,7 @@ namespace MediaLib.Serial
                 serialPort = null;
                 return;
             }
-            lock(synobj)
+            lock(syncObj)
             {
                 for (int idx = 0; idx < rdSize; idx++)
                 {
@@ -310,7 +306,7 @@ namespace MediaLib.Serial
                                 OnSerialBufferError(new EventArgs());
                                 continue;
                             }
-                            else if (bufSize > 1073741823)
+                            else if (bufSize > int.MaxValue / 2)
                             {
                                 bufSize = int.MaxValue;
                             }
@@ -360,7 +356,7 @@ namespace MediaLib.Serial
                                     OnSerialBufferError(new EventArgs());
                                     continue;
                                 }
-                                else if (bufSize > 1073741823)
+                                else if (bufSize > int.MaxValue / 2)
                                 {
                                     bufSize = int.MaxValue;
                                 }

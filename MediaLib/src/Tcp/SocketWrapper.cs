@@ -53,11 +53,11 @@ namespace MediaLib.Tcp
         {
             get
             {
-                return pingIntevalMilliSec;
+                return pingIntervalMilliSec;
             }
             set
             {
-                pingIntevalMilliSec = value;
+                pingIntervalMilliSec = value;
                 pingEvent.Set();
             }
         }
@@ -71,8 +71,8 @@ namespace MediaLib.Tcp
         private const int RxInitialBufferSize = 8192;
         private AsyncCallback asyncCallback;
         
-        private object syncObbj = new object();
-        private int pingIntevalMilliSec = 10000;
+        private object syncObj = new object();
+        private int pingIntervalMilliSec = 10000;
 
         private AutoResetEvent pingEvent;
         private Thread pingThread;
@@ -200,7 +200,7 @@ namespace MediaLib.Tcp
 
             while (running)
             {
-                if (!pingEvent.WaitOne(pingIntevalMilliSec))
+                if (!pingEvent.WaitOne(pingIntervalMilliSec))
                 {
                     if(!Send(data))
                     {
@@ -251,7 +251,7 @@ namespace MediaLib.Tcp
                         else if (RxData.Length == RxLen)
                         {
                             // Grow the buffer as the data arrives.
-                            Array.Resize(ref RxData, (int)Math.Min((long)RxExpected, (long)RxData.Length * 2));
+                            Array.Resize(ref RxData, (int)Math.Min(RxExpected, (long)RxData.Length * 2));
                         }
                     }
                     if (running)
@@ -294,7 +294,7 @@ namespace MediaLib.Tcp
             try
             {
                 int writeLen = 0;
-                lock (syncObbj)
+                lock (syncObj)
                 {
                     while (writeLen != send.Length)
                     {
