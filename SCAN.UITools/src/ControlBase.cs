@@ -15,7 +15,7 @@ namespace SCAN.UITools {
 		protected bool labelVisible;
 		protected bool unitVisible;
 
-		private int adjastPosition;
+		private int adjustPosition;
 
 		private System.ComponentModel.IContainer components;
 
@@ -89,10 +89,10 @@ namespace SCAN.UITools {
 		[Browsable(false)]
 		public virtual int AdjustPosition {
 			get {
-				return adjastPosition;
+				return adjustPosition;
 			}
 			set {
-				adjastPosition = value;
+				adjustPosition = value;
 			}
 		}
 		protected virtual Control LabelControl {

@@ -194,12 +194,12 @@ namespace SCAN.UITools
         {
             // VerifyValue advances offset only on success, so the caller stops at the first field
             // that does not fit.
-            bool flag = (buffer.Length - offset) >= Length;
-            if (flag)
+            bool ok = (buffer.Length - offset) >= Length;
+            if (ok)
             {
                 offset += Length;
             }
-            return flag;
+            return ok;
         }
 
         #region 非公開イベント ハンドラ

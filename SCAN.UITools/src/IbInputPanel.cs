@@ -178,7 +178,7 @@ namespace SCAN.UITools
                 int l = 0;
 
                 // The array length is the sum of all field lengths, including hidden ones. For
-                // example, APPCH gives 1 + 1 + 1 = 3 bytes.
+                // example, NwkChannelPage gives 1 + 1 + 1 = 3 bytes.
                 foreach (ControlBase c in ctrlList)
                 {
                     l += c.Length;
@@ -275,8 +275,8 @@ namespace SCAN.UITools
                 this.groupBox1.Controls.Clear();
 
                 // Only visible fields are laid out. Hidden ones stay in this.ctrlList, so GetValue
-                // and SetValue still read and write their bytes. APPCH relies on this for its
-                // hidden leading byte.
+                // and SetValue still read and write their bytes. NwkChannelPage relies on this for
+                // its hidden leading byte.
                 List<ControlBase> ctrlList = (from c in this.ctrlList where c.Visible select c).ToList();
                 // Columns per row are the visible count divided by AlignmentLines, rounded up. For
                 // example, 5 visible fields on 2 lines gives 3 columns: 3 fields on the first row
@@ -748,8 +748,8 @@ namespace SCAN.UITools
                     break;
                 /******** APP *********/
                 case IBCode.NwkChannelPage:
-                    // APPCH starts with a hidden one-byte field preset to 2, followed by two
-                    // channel bytes. The value is therefore always three bytes long.
+                    // NwkChannelPage starts with a hidden one-byte field preset to 2, followed by
+                    // two channel bytes. The value is therefore always three bytes long.
                     ctrl = new MultiByteControl();
                     ctrl.Value = new byte[] { 2 };
                     ctrl.Visible = false;
@@ -839,7 +839,7 @@ namespace SCAN.UITools
                     ctrl.UnitVisible = true;
                     ctrl.Unit = "[ms]";
                     ctrl.Length = 4;
-                    ctrl.Maximum = 2147483647;
+                    ctrl.Maximum = int.MaxValue;
                     ctrl.Minimum = 3000;
                     newCtrlList.Add(ctrl);
                     break;
@@ -958,7 +958,7 @@ namespace SCAN.UITools
             if (sc != null)
             {
                 Point p = sc.AutoScrollPosition;
-                oldPos = new Point(-(p.X), -(sc.AutoScrollPosition.Y));
+                oldPos = new Point(-p.X, -p.Y);
             }
 
             SetControls();

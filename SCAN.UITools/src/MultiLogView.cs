@@ -151,7 +151,7 @@ namespace SCAN.UITools {
 				if(value != scroll) {
 					scroll = value;
 					foreach(var p in tabs.Values) {
-						((p.Controls[0] as LogPanel)).ScrollWhenItemChanged = value;
+						(p.Controls[0] as LogPanel).ScrollWhenItemChanged = value;
 					}
 				}
 			}
@@ -165,7 +165,7 @@ namespace SCAN.UITools {
 			set {
 				maximumLines = value;
 				foreach(var p in tabs.Values) {
-					((p.Controls[0] as LogPanel)).MaximumLines = value;
+					(p.Controls[0] as LogPanel).MaximumLines = value;
 				}
 			}
 		}

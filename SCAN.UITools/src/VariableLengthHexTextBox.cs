@@ -58,21 +58,21 @@ namespace SCAN.UITools {
 				if (value.Length >= minimumLength && value.Length <= maximumLength) {
 					byte[] b = new byte[value.Length];
 					value.CopyTo(b, 0);
-					string b2;
+					string format;
 
 					if (littleEndian)
 						Array.Reverse(b);
 					if (upper)
-						b2 = "X2";
+						format = "X2";
 					else
-						b2 = "x2";
+						format = "x2";
 
 					StringBuilder sb = new StringBuilder();
 					val = b;
-					sb.Append(val[0].ToString(b2));
+					sb.Append(val[0].ToString(format));
 					for (int i = 1; i < value.Length; i++) {
 						sb.Append(splitChar);
-						sb.Append(val[i].ToString(b2));
+						sb.Append(val[i].ToString(format));
 					}
 					Text = sb.ToString();
 					if (length != value.Length) {
